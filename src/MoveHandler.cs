@@ -15,7 +15,7 @@ public class MoveHandler : MonoBehaviour
     {
         // Defaults to moving up unless something already set a direction before Start.
         if(moveDir == Vector3.zero){
-            moveDir = new Vector3(0,1,1);
+            moveDir = new Vector3(0,1,0);
         }
 
         moveTimer = .2f;
@@ -96,23 +96,22 @@ public class MoveHandler : MonoBehaviour
         Quaternion quaternion = Quaternion.identity;
 
         if(dir == 'w'){
-            // Up keeps z at 0 while other directions add 1 to z every step.
             vector = new Vector3(0, tileSize, 0);
             quaternion = Quaternion.Euler(0f,0f,0f);
         }
 
         if(dir == 'a'){
-            vector = new Vector3(-tileSize, 0, 1); 
+            vector = new Vector3(-tileSize, 0, 0); 
            quaternion = Quaternion.Euler(0f,0f,90f);
         }
 
         if(dir == 's'){
-            vector = new Vector3(0, -tileSize, 1); 
+            vector = new Vector3(0, -tileSize, 0); 
             quaternion = Quaternion.Euler(0f,0f,180f);
         }
 
         if(dir == 'd'){
-            vector = new Vector3(tileSize, 0, 1);
+            vector = new Vector3(tileSize, 0, 0);
             quaternion = Quaternion.Euler(0f,0f,270f);
         }
 

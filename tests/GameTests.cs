@@ -37,6 +37,13 @@ public class GameTests
         Engine.Frame(Step);
     }
 
+    static Jerry Play()
+    {
+        Load("Game");
+        GameObject.FindWithTag("Bubble").transform.position = new Vector3(0, 0, 1);
+        return Object.FindObjectOfType<Jerry>();
+    }
+
     static void Click()
     {
         Object.FindObjectOfType<Button>().onClick.Invoke();
@@ -80,5 +87,85 @@ public class GameTests
         Load("Bare");
         Click();
         Assert.Equal("Bare", Engine.scene);
+    }
+
+    [Fact]
+    public void SegmentsTurnWhereTheHeadTurned()
+    {
+        var jerry = Play();
+        var board = Object.FindObjectOfType<GameBoard>();
+        foreach (var (key, direction, angle) in new[] { (KeyCode.D, new Vector3(1, 0, 0), 270f), (KeyCode.S, new Vector3(0, -1, 0), 180f), (KeyCode.A, new Vector3(-1, 0, 0), 90f), (KeyCode.W, new Vector3(0, 1, 0), 0f) })
+        {
+            var turn = jerry.head.transform.position;
+            Input.Press(key);
+            Until(() => jerry.tail.transform.position == turn + direction);
+            Assert.Equal('\0', board.headMoves[(int)turn.x, (int)turn.y]);
+            Assert.All(jerry.segments, s => Assert.True(s.transform.rotation == Quaternion.Euler(0, 0, angle)));
+        }
+    }
+
+    [Fact]
+    public void EatingABubbleScoresAndGrows()
+    {
+        var jerry = Play();
+        var bubble = GameObject.FindWithTag("Bubble").transform;
+        for (int eaten = 1; eaten <= 2; eaten++)
+        {
+            var tail = jerry.tail;
+            var head = jerry.head.transform.position;
+            bubble.position = new Vector3(head.x, head.y + 2, 1);
+            Until(() => Object.FindObjectOfType<TextMeshProUGUI>().text == $"{eaten}");
+            Assert.Equal($"{eaten}", Debug.last);
+            Assert.True(bubble.position.x is >= 0 and < 15 && bubble.position.y is >= 0 and < 15);
+            Until(() => jerry.segments.Count == 3 + eaten, 0.22);
+            Assert.True(jerry.tail.isTail && !tail.isTail);
+            Assert.Equal(tail.transform.position.x, jerry.tail.transform.position.x);
+            Assert.True(jerry.tail.transform.position.y < tail.transform.position.y);
+        }
+    }
+
+    [Fact]
+    public void HeadOpensItsMouthNearTheBubble()
+    {
+        var jerry = Play();
+        var renderer = jerry.head.GetComponent<SpriteRenderer>();
+        Engine.Frame(Step);
+        Assert.Same(Program.head, renderer.sprite);
+        GameObject.FindWithTag("Bubble").transform.position = jerry.head.transform.position + new Vector3(4, 0, 0);
+        Engine.Frame(Step);
+        Assert.Same(Program.openMouthHead, renderer.sprite);
+    }
+
+    [Fact]
+    public void LeavingTheBoardEndsTheRound()
+    {
+        var segments = Play().segments.ToArray();
+        Until(() => segments[0] == null);
+        Assert.Equal(15, segments[0].transform.position.y);
+        Assert.True(segments[1] != null);
+        Assert.InRange(Until(() => segments[1] == null), 0.49, 0.52);
+        Assert.InRange(Until(() => segments[2] == null), 0.49, 0.52);
+        Until(() => Engine.scene == "GameOver", 0.52);
+    }
+
+    [Fact]
+    public void RunningIntoItselfEndsTheRound()
+    {
+        var segments = Play().segments.ToArray();
+        Input.Press(KeyCode.Space);
+        Until(() => segments[0] == null, 0.5);
+        Assert.Equal(segments[1].transform.position, segments[0].transform.position);
+        Until(() => Engine.scene == "GameOver", 1.6);
+    }
+
+    [Fact]
+    public void AKeyAsTheHeadLeavesTheBoardStillEndsTheRound()
+    {
+        var head = Play().head;
+        Until(() => head.transform.position.y == 15);
+        Input.Press(KeyCode.A);
+        Engine.Frame(Step);
+        Assert.StartsWith("IndexOutOfRangeException", Debug.last);
+        Until(() => Engine.scene == "GameOver", 2);
     }
 }
