@@ -276,7 +276,7 @@ public static class Engine
         }
         foreach (var behaviour in started.ToArray()) Send(behaviour, "Update");
         foreach (var coroutine in coroutines.ToArray())
-            if (coroutines.Contains(coroutine) && coroutine.owner != null && coroutine.frame < frame && time >= coroutine.due)
+            if (coroutines.Contains(coroutine) && coroutine.frame < frame && time >= coroutine.due)
                 coroutine.Step();
         Trigger();
         foreach (var obj in doomed) Kill(obj);
