@@ -9,7 +9,9 @@ public class MoveHandler : MonoBehaviour
     private Vector2Int currentTile;
     private Stack<char> moves = new Stack<char>();
     public GameBoard gameBoard;
-    private float moveTimer;
+    // Set here, not in Start, so a new segment's first ApplyMove wait is a whole step even when
+    // Segment.Start runs before this Start.
+    private float moveTimer = .2f;
     private float tileSize;
     void Start()
     {
@@ -18,7 +20,6 @@ public class MoveHandler : MonoBehaviour
             moveDir = new Vector3(0,1,0);
         }
 
-        moveTimer = .2f;
         tileSize = 1f;
     }
 

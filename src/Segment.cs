@@ -57,12 +57,12 @@ public class Segment : MonoBehaviour
 
         isTail = false; // turn off isTail
 
-        // Advances the old tail one step first, then puts the new tail two steps back from there,
-        // i.e. on the cell the old tail just left.
+        // Advances the old tail one step first, then puts the new tail one step back from there,
+        // on the cell the old tail just left.
         jerry.tail.transform.position += dir;
 
         Vector3 newDir = dir;
-        Vector3 pos = jerry.tail.transform.position - (dir * 2); //set the new tail one place behind the current tail's old position
+        Vector3 pos = jerry.tail.transform.position - dir; //set the new tail on the current tail's old position
         
         // Clones the current tail, so the copy inherits its components and references.
         Segment tail = Instantiate(jerry.GetTail(), pos, transform.rotation);

@@ -119,8 +119,9 @@ public class GameTests
             Assert.True(bubble.position.x is >= 0 and < 15 && bubble.position.y is >= 0 and < 15);
             Until(() => jerry.segments.Count == 3 + eaten, 0.22);
             Assert.True(jerry.tail.isTail && !tail.isTail);
-            Assert.Equal(tail.transform.position.x, jerry.tail.transform.position.x);
-            Assert.True(jerry.tail.transform.position.y < tail.transform.position.y);
+            // The new tail stays put on the cell the old tail left until the old tail steps again.
+            for (int frame = 0; frame < 6; frame++, Engine.Frame(Step))
+                Assert.Equal(tail.transform.position - new Vector3(0, 1, 0), jerry.tail.transform.position);
         }
     }
 
