@@ -82,7 +82,9 @@ public class MoveHandler : MonoBehaviour
     /// later frames.
     /// </summary>
     void consumeInputs(){
-        if(moves.Count == 0){
+        // Off the board there is no cell to mark; determineMoveDir ends the round.
+        Vector3 head = jerry.GetHead().transform.position;
+        if(moves.Count == 0 || head.x < 0 || head.y < 0 || head.x >= 15 || head.y >= 15){
             return;
         }
         char move = moves.Pop();

@@ -166,7 +166,7 @@ public class GameTests
         Until(() => head.transform.position.y == 15);
         Input.Press(KeyCode.A);
         Engine.Frame(Step);
-        Assert.StartsWith("IndexOutOfRangeException", Debug.last);
+        Assert.DoesNotContain("Exception", Debug.last);
         Until(() => Engine.scene == "GameOver", 2);
     }
 }
