@@ -80,10 +80,10 @@ public class GameBoard : MonoBehaviour
             jerry.segments[i].StopAllCoroutines();
         }
 
-        StartCoroutine(DestorySegments());
+        StartCoroutine(DestroySegments());
     }
 
-    IEnumerator DestorySegments(){
+    IEnumerator DestroySegments(){
         // Removes one segment every half second, head first; a 5-part body takes 2.5 seconds
         // before the scene changes.
         for(int i = 0; i < jerry.segments.Count; i++){
@@ -92,7 +92,7 @@ public class GameBoard : MonoBehaviour
         }
 
         Destroy(jerry.gameObject);
-        StopCoroutine(DestorySegments());
+        StopCoroutine(DestroySegments());
         Scenes.loadGameOver(score);
     }
 }
