@@ -61,7 +61,6 @@ public class Segment : MonoBehaviour
         // on the cell the old tail just left.
         jerry.tail.transform.position += dir;
 
-        Vector3 newDir = dir;
         Vector3 pos = jerry.tail.transform.position - dir; //set the new tail on the current tail's old position
         
         // Clones the current tail, so the copy inherits its components and references.
@@ -71,7 +70,7 @@ public class Segment : MonoBehaviour
         jerry.tail = tail;
         // Each segment has its own MoveHandler; seeding the direction keeps the new tail moving
         // with the old one.
-        tail.moveHandler.setMoveDir(newDir); //so it isn't sitting still for a second
+        tail.moveHandler.setMoveDir(dir); //so it isn't sitting still for a second
         tail.transform.SetParent(jerry.transform, true); //make sure it's organized in the scene
         jerry.segments.Add(tail);
     }
