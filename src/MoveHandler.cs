@@ -89,7 +89,7 @@ public class MoveHandler : MonoBehaviour
         }
         char move = moves.Pop();
 
-        gameBoard.headMoves[(int)jerry.GetHead().transform.position.x, (int)jerry.GetHead().transform.position.y] = move;
+        gameBoard.headMoves[(int)head.x, (int)head.y] = move;
         moveDir = dirToVector(move, jerry.GetHead());
     }
 
